@@ -20,7 +20,6 @@ namespace awrevit
 				foreach (FailureMessageAccessor fma in failures)
 				{
 					FailureDefinitionId failureId = fma.GetFailureDefinitionId();
-					string f = fma.GetDescriptionText();
 					if (failureId == BuiltInFailures.EnergyAnalysisFailures.RoomNotPlacedWarn)
 					{
 						failuresAccessor.DeleteWarning(fma);
