@@ -173,14 +173,14 @@ namespace awrevit
 				if (chld._type == mesh_type)
         {
           bool find_material = false;
-          bool set_default_material = true;
+          bool find_name = true;
 
           foreach (aw_parameter parameter in chld._parameters)
           {
 						if (parameter._name == "name")
             {
               // When several "name" parameters exist, the last one decides.
-              set_default_material = (parameter._value == name);
+              find_name = (parameter._value == name);
             }
 						else if (parameter._name == "shader")
             {
@@ -199,7 +199,7 @@ namespace awrevit
             }
           }
           
-          if (set_default_material)
+          if (find_name)
           {
             if (find_material)
               return chld;
