@@ -17,7 +17,7 @@ namespace awrevit
 		private Dictionary<ElementId, aw_node> _map_material_element_id_2_node;
 		private Button _button_ok;
 		private Form _form;
-		private GroupBox _groupBox1;
+		private GroupBox _groupBox_materials;
 		private TableLayoutPanel _panel_cbox;
 		private TableLayoutPanel _panel_main;
 		/// <summary>
@@ -42,19 +42,19 @@ namespace awrevit
 			_panel_main.RowCount = 4;
 			_form.Controls.Add(_panel_main);
 
-			_groupBox1 = new GroupBox();
-			_groupBox1.Text = Strings.MaterialGroupBox;
-			_groupBox1.MinimumSize = new System.Drawing.Size(350, 100);
-			_groupBox1.AutoSize = true;
+			_groupBox_materials = new GroupBox();
+			_groupBox_materials.Text = Strings.MaterialGroupBox;
+			_groupBox_materials.MinimumSize = new System.Drawing.Size(350, 100);
+			_groupBox_materials.AutoSize = true;
 
 			_panel_cbox = new TableLayoutPanel();
 			_panel_cbox.ColumnCount = 2;
 			_panel_cbox.Dock = DockStyle.Fill;
 			_panel_cbox.AutoScroll = true;
 			_panel_cbox.AutoSize = true;
-			_groupBox1.Controls.Add(_panel_cbox);
+			_groupBox_materials.Controls.Add(_panel_cbox);
 
-			_panel_main.Controls.Add(_groupBox1);
+			_panel_main.Controls.Add(_groupBox_materials);
 
 			Label label = new Label();
 			label.Text = Strings.MaterialTypesMessage; label.Anchor = AnchorStyles.Left;
@@ -134,7 +134,7 @@ namespace awrevit
 			
 			// Fit the dialog to its contents but cap it at 800 by 700; beyond that the panel
 			// scrolls.
-			_form.Size = new System.Drawing.Size(System.Math.Min(800, _groupBox1.PreferredSize.Width + 30), System.Math.Min(700, _groupBox1.PreferredSize.Height + _button_ok.Size.Height + 120));
+			_form.Size = new System.Drawing.Size(System.Math.Min(800, _groupBox_materials.PreferredSize.Width + 30), System.Math.Min(700, _groupBox_materials.PreferredSize.Height + _button_ok.Size.Height + 120));
 		}
 
 		public bool Config(Document doc)
@@ -145,8 +145,8 @@ namespace awrevit
 				return false;
 			}
 
-			DialogResult resulta = _form.ShowDialog();
-			if (resulta == DialogResult.OK)
+			DialogResult result = _form.ShowDialog();
+			if (result == DialogResult.OK)
 			{
 				int index = -1;
 				foreach (KeyValuePair<ElementId, ComboBox> pair in _combo_boxes)
@@ -158,16 +158,16 @@ namespace awrevit
 					{
 						// Pairs the combo box with its node by position, which relies on both
 						// dictionaries enumerating in the same insertion order.
-						KeyValuePair<ElementId, aw_node> pair2 = _map_material_element_id_2_node.ElementAt(index);
-						pair2.Value.get_parameter("material_category")._value = pair.Value.SelectedIndex.ToString();
-						Material mat = doc.GetElement(pair2.Key) as Material;
+						KeyValuePair<ElementId, aw_node> material_pair = _map_material_element_id_2_node.ElementAt(index);
+						material_pair.Value.get_parameter("material_category")._value = pair.Value.SelectedIndex.ToString();
+						Material mat = doc.GetElement(material_pair.Key) as Material;
 						// Keeps the Revit material parameter in step with the node value; the
 						// caller must have an open transaction for this Set.
 						mat.get_Parameter(Aw_Application._guid_material_category_parameter).Set(pair.Value.SelectedIndex);
 					}
 				}
 			}
-			return resulta == DialogResult.OK;
+			return result == DialogResult.OK;
 		}
 	}
 }
